@@ -1,0 +1,85 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+
+public class CObjectPool : MonoBehaviour 
+{
+	private GameObject prefab;
+	private List<GameObject> objects = new List<GameObject>();
+	private List<CObjectLife> lifes = new List<CObjectLife>();
+
+	private int bufferSize = 3;
+
+	public CObjectPool( GameObject prefab, int bufferSize )
+	{
+		this.bufferSize = bufferSize;
+		this.prefab = prefab;
+		Add();
+	}
+
+	private void Add()
+	{
+		for ( int i = 0; i < bufferSize; i++ )
+		{
+			GameObject obj = Instantiate(prefab) as GameObject;
+			obj.SetActive(false);
+			objects.Add(obj);
+		}
+	}
+
+	IEnumerator jobTest( float time )
+	{
+		yield return null;
+	}
+
+	IEnumerator jobPush( CObjectLife info )
+	{
+		yield return new WaitForSeconds(info.life);
+		info.obj.SetActive(false);
+		lifes.Remove(info);
+		yield return null;
+	}
+
+	public void Push( GameObject obj, float time = 0.0f )
+	{
+		CObjectLife info = new CObjectLife(obj, time);
+		lifes.Add(info);
+
+		StartCoroutine(jobPush(info));
+	}
+
+	public GameObject Pop( Vector3 pos, Quaternion rotation )
+	{
+		int i = 0;
+		for ( ; i < objects.Count; i++ )
+		{
+			if ( objects[i].activeSelf == false )
+			{
+				objects[i].SetActive(true);
+				objects[i].transform.position = pos;
+				objects[i].transform.rotation = rotation;
+
+				return objects[i];
+			}
+		}
+
+		Add();
+
+		objects[i].SetActive(true);
+		objects[i].transform.position = pos;
+		objects[i].transform.rotation = rotation;
+
+		return objects[i];
+	}
+
+	private class CObjectLife
+	{
+		public GameObject obj;
+		public float life;
+		public CObjectLife( GameObject obj, float life)
+		{
+			this.obj = obj;
+			this.life = life;
+		}
+	}
+}
