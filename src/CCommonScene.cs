@@ -290,7 +290,7 @@ public class CCommonScene : MonoBehaviour
         int oldGem = CMonoSingleton<CPlayerSetting>.Instance.UserData.Gem;
 
         CPlayerSetting.BuyCharacterResult bcr = CMonoSingleton<CPlayerSetting>.Instance.BuyCharacter(selectedName);
-        if (bcr == CPlayerSetting.BuyCharacterResult.Success)
+        if (bcr == CPlayerSetting.BuyCharacterResult.OK)
         {
             selectChracter(selectedName);
             refreshCharacterButton();

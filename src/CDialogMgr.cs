@@ -204,7 +204,7 @@ public class CDialogMgr : CSingleton<CDialogMgr>
         return dlg;
     }
 
-    public CDialog ShowCommon(string title, string message, CDialog.OnButtonEvent okFunction, CDialog.OnButtonEvent cancelFunction, CDialog.ButtonType type, float timeScale = 0)
+    public CDialog ShowCommon(string title, string message, CDialog.OnButtonEvent okFunction = null, CDialog.OnButtonEvent cancelFunction = null, CDialog.ButtonType type = CDialog.ButtonType.YES_NO, float timeScale = 0)
     {
         if (null == CommonDialogPrefab)
             return null;

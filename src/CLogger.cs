@@ -28,10 +28,12 @@ public class CLogger : MonoBehaviour
 	
 	private void OnEnable ()
 	{
+		Application.RegisterLogCallback(HandleLog);
 	}
 
 	private void OnDisable ()
 	{
+		Application.RegisterLogCallback(null);
 	}
 	
 	private void OnApplicationQuit()

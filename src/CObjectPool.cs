@@ -83,3 +83,31 @@ public class CObjectPool : MonoBehaviour
 		}
 	}
 }
+
+/// <summary>
+/// One CObjectPool per prefab. Spawn takes an inactive copy from the prefab's pool, and Recycle
+/// deactivates a copy so that the pool hands it out again.
+/// </summary>
+public static class ObjectPool
+{
+	private static Dictionary<GameObject, CObjectPool> pools = new Dictionary<GameObject, CObjectPool>();
+
+	public static void CreatePool<T>(this T prefab, int initialPoolSize) where T : Component
+	{
+		if (!pools.ContainsKey(prefab.gameObject) || pools[prefab.gameObject] == null)
+		{
+			pools[prefab.gameObject] = new CObjectPool(prefab.gameObject, initialPoolSize);
+		}
+	}
+
+	public static T Spawn<T>(this T prefab, Vector3 position) where T : Component
+	{
+		prefab.CreatePool(1);
+		return pools[prefab.gameObject].Pop(position, Quaternion.identity).GetComponent<T>();
+	}
+
+	public static void Recycle<T>(this T obj) where T : Component
+	{
+		obj.gameObject.SetActive(false);
+	}
+}

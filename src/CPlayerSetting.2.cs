@@ -209,7 +209,7 @@ public class CPlayerSetting : CMonoSingleton<CPlayerSetting>
             });
     }
 
-    public void addStoreItem(string id, string name, float price, StoreCategory category, int reward, int bonus, string localPrice, string code, string type)
+    public void addStoreItem(string id, string name, float price, StoreCategory category, int reward, int bonus, string localPrice, string code = "", string type = "")
     {
         CStoreItem item = new CStoreItem();
         item.id = id;
@@ -634,7 +634,7 @@ public class CPlayerSetting : CMonoSingleton<CPlayerSetting>
         Duplicate,
     }
 
-    public BuyCharacterResult BuyCharacter(string name, bool isFree)
+    public BuyCharacterResult BuyCharacter(string name, bool isFree = false)
     {
         CCharacter c = CPlayerSetting.FindCharacter(name);
         if (c == null)

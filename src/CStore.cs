@@ -238,7 +238,7 @@ public class CStore : CCommonScene
 		else if( 0 == buffers[1].ToUpper().CompareTo("CHR") )
 		{
 			string code = buffers[2].ToLower();
-			if( CPlayerSetting.BuyCharacterResult.NEW == CMonoSingleton<CPlayerSetting>.Instance.BuyCharacter( code, true ) )
+			if( CPlayerSetting.BuyCharacterResult.OK == CMonoSingleton<CPlayerSetting>.Instance.BuyCharacter( code, true ) )
 			{
 				CDialog dlg = CDialogMgr.Instance.AddModal(NewCharacterDialog);
 				dlg.gameObject.SetChildSprite( "Face", "L1_" + code + "_hair" );

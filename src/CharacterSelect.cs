@@ -97,7 +97,7 @@ public class CharacterSelect : CCommonScene {
 			OnClickBuyCharacter();
 			return;
 		}
-		if ( GameMode.LeagueMode == CMonoSingleton<CPlayerSetting>.Instance.Mode ) {
+		if ( GameMode.ArcadeMode == CMonoSingleton<CPlayerSetting>.Instance.Mode ) {
 			Application.LoadLevel ("LeagueScene");
         } else if (CMonoSingleton<CPlayerSetting>.Instance.Mode == GameMode.SurvivalMode) {
             CMonoSingleton<CPlayerSetting>.Instance.SurvivalShowReward = false;

@@ -74,6 +74,15 @@ public static class Debug
 	}
 
 	/// <summary>
+	/// Draws a line in the scene view.
+	/// </summary>
+	[Conditional ("UNITY_EDITOR")]
+	public static void DrawLine(Vector3 start, Vector3 end, Color color)
+	{
+		UnityEngine.Debug.DrawLine(start, end, color);
+	}
+
+	/// <summary>
 	/// A variant of <see cref="Debug.Log"/> that logs an exception message to the console.
 	/// </summary>
 	/// <param name="exception">Runtime Exception.</param>
