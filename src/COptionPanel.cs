@@ -51,8 +51,8 @@ public class COptionPanel : CDialog
 	public void Rollback()
 	{
 		CUserData user = CMonoSingleton<CPlayerSetting>.Instance.UserData;
-		user.MusicVolume = _music;
-		user.SoundVolume = _sound;
+		user.MusicVolume = MusicSlider.value = _music;
+		user.SoundVolume = SoundSlider.value = _sound;
 		CSingleton<CAudioMgr>.Instance.ApplyMusicVolume();
 		CSingleton<CAudioMgr>.Instance.ApplySoundVolume();
 	}
