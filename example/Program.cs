@@ -33,7 +33,10 @@ public static class Program
 		{
 			case "click":
 				GameObject go = Scenes.Find(rest);
+				GameObject popup = Scenes.Find("UI Root/PopupPanel");
 				if (go == null) Console.WriteLine("No active object " + rest);
+				else if (popup != null && popup.transform.Cast<Transform>().Any(t => t.gameObject.activeSelf) && go.transform.GetComponentInParent<CDialog>() == null)
+					Console.WriteLine("The open dialog takes the tap");
 				else if (!EngineHost.Click(go)) Console.WriteLine(rest + " does not take a tap");
 				EngineHost.Run(0.1f);
 				break;

@@ -10,6 +10,15 @@ public static partial class Scenes
 	public static void Register()
 	{
 		EngineHost.RegisterScene("StartScene", StartScene);
+		EngineHost.RegisterScene("HelpScene", HelpScene);
+		EngineHost.RegisterScene("CharacterScene", CharacterScene);
+		EngineHost.RegisterScene("UpgradeScene", UpgradeScene);
+		EngineHost.RegisterScene("StoreScene", StoreScene);
+		EngineHost.RegisterScene("LeagueScene", LeagueScene);
+		EngineHost.RegisterScene("ArcadeScene", ArcadeScene);
+		EngineHost.RegisterScene("QuickScene", QuickScene);
+		EngineHost.RegisterScene("SurvivalScene", SurvivalScene);
+		EngineHost.RegisterScene("Tournament", Tournament);
 	}
 
 	/// <summary>Opens the first scene, as the player does at launch.</summary>

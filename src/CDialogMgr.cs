@@ -111,6 +111,8 @@ public class CDialogMgr : CSingleton<CDialogMgr>
     void OnLevelWasLoaded(int level)
     {
         dialogParent = GameObject.Find("UI Root/PopupPanel");
+        // A dialog still up went with the old scene, so its modal state goes too.
+        ClearDialog();
     }
 
     /// <summary>
@@ -172,8 +174,8 @@ public class CDialogMgr : CSingleton<CDialogMgr>
     {
         // Clears the queue first so EndModal does not pop a queued dialog.
         dialogStack.Clear();
-        if (currentDialog != null)
-            EndModal(currentDialog.GetComponent<CDialog>());
+        if (isShowModal)
+            EndModal(currentDialog != null ? currentDialog.GetComponent<CDialog>() : null);
     }
 
     System.Collections.Stack dialogStack = new System.Collections.Stack();

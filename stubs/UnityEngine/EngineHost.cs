@@ -62,14 +62,15 @@ namespace UnityEngine
 		public static void Key(KeyCode key) { pressNext.Add(key); }
 		public static void SetAxis(string name, float value) { Input.axes[name] = value; }
 
-		/// <summary>A tap: sets the object's toggle, then runs its button's onClick when the button is enabled.</summary>
+		/// <summary>A tap: unless its button is disabled, sets the object's toggle and runs the button's onClick.</summary>
 		public static bool Click(GameObject go)
 		{
 			if (go == null || !go.activeInHierarchy) return false;
+			UIButton button = go.GetComponent<UIButton>();
+			if (button != null && (!button.enabled || !button.isEnabled)) return false;
 			UIToggle toggle = go.GetComponent<UIToggle>();
 			if (toggle != null) toggle.value = toggle.group != 0 || !toggle.value;
-			UIButton button = go.GetComponent<UIButton>();
-			if (button == null || !button.enabled || !button.isEnabled) return toggle != null;
+			if (button == null) return toggle != null;
 			UIButton.current = button;
 			try { EventDelegate.Execute(button.onClick); }
 			catch (Exception e) { Fail(e); }
