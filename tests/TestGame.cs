@@ -23,6 +23,8 @@ static class TestGame
 		// A new process starts with the quitting flags clear.
 		foreach (System.Type t in new[] { typeof(CPlayerSetting), typeof(CDialogMgr), typeof(CAudioMgr) })
 			typeof(CMonoSingleton<>).MakeGenericType(t).GetField("applicationIsQuitting", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		foreach (string flag in new[] { "ListnersAdded", "_isInited" })
+			typeof(CAndroidStore).GetField(flag, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		Scenes.Register();
 		Scenes.Boot();
 		EngineHost.Run(0.2f);
@@ -39,6 +41,13 @@ static class TestGame
 	{
 		Assert.True(EngineHost.Click(Scenes.Find(path)), "cannot tap " + path);
 		EngineHost.Run(0.1f);
+	}
+
+	public static void Load(string scene)
+	{
+		Application.LoadLevel(scene);
+		EngineHost.Run(0.2f);
+		Assert.Equal(scene, Application.loadedLevelName);
 	}
 
 	public static bool Active(string path) { return Scenes.Find(path) != null; }

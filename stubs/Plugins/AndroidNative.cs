@@ -55,13 +55,15 @@ public class AndroidInventory
 /// <summary>Setup and product retrieval succeed; a purchase is answered unpaid unless a test approved it.</summary>
 public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseManager>
 {
-	bool approveNext;
+	bool approveNext, silent;
 	public AndroidInventory inventory { get; } = new AndroidInventory();
 
 	/// <summary>For tests only: the next purchase is paid.</summary>
 	public void ApproveNextPurchase() { approveNext = true; }
+	/// <summary>For tests only: the store stops answering, as when the device has no store.</summary>
+	public void StopAnswering() { silent = true; }
 
-	public void loadStore() { dispatch("on_billing_setup_finished", new BillingResult(true, null)); }
+	public void loadStore() { if (!silent) dispatch("on_billing_setup_finished", new BillingResult(true, null)); }
 	public void retrieveProducDetails() { dispatch("on_retrieve_produc_finished", new BillingResult(true, null)); }
 	public void purchase(string SKU)
 	{
