@@ -19,6 +19,7 @@ public static partial class Scenes
 		EngineHost.RegisterScene("QuickScene", QuickScene);
 		EngineHost.RegisterScene("SurvivalScene", SurvivalScene);
 		EngineHost.RegisterScene("Tournament", Tournament);
+		EngineHost.RegisterScene("GameScene", GameScene);
 	}
 
 	/// <summary>Opens the first scene, as the player does at launch.</summary>
@@ -32,7 +33,12 @@ public static partial class Scenes
 	public static GameObject Obj(string name, GameObject parent = null)
 	{
 		var go = new GameObject(name);
-		if (parent != null) go.transform.parent = parent.transform;
+		if (parent != null)
+		{
+			go.transform.parent = parent.transform;
+			go.transform.localPosition = Vector3.zero;
+			go.transform.localRotation = Quaternion.identity;
+		}
 		return go;
 	}
 
@@ -178,7 +184,8 @@ public static partial class Scenes
 			if (go == null) { output.WriteLine("No active object " + path); return; }
 			Show(go, 0, output);
 		}
-		foreach (string label in EngineHost.GuiLabels) output.WriteLine("[GUI] " + label);
+		if (path.Length == 0)
+			foreach (string label in EngineHost.GuiLabels) output.WriteLine("[GUI] " + label);
 	}
 
 	static void Show(GameObject go, int depth, TextWriter output)

@@ -1,6 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
 
+public class CGoalKeeperStateMachine : CStateMachine<CGoalKeeper> {
+}
+
 /// <summary>
 /// Goalkeeper driven by a two-slot state machine (team state plus individual state) that predicts
 /// shots against the JumpBox layer and either steps or dives to meet them.
@@ -192,15 +195,15 @@ public class CGoalKeeper : CPlayerBase
 		base.SetStat(info);
 		
 		// All five values come from the INTERRUPT stat alone.
-		CatchRange			= getStatValue(0.2f, 2.3f, info.values[(int)SkillType.INTERRUPT]);
-		JumpLevel			= getStatValue(0.2f, 2.5f, info.values[(int)SkillType.INTERRUPT]);
-		TendInterval		= getStatValue(0.2f, 0f, info.values[(int)SkillType.INTERRUPT]);
+		CatchRange			= getStatValue(0.2f, 2.3f, info.values[(int)STAT_TYPE.INTERRUPT]);
+		JumpLevel			= getStatValue(0.2f, 2.5f, info.values[(int)STAT_TYPE.INTERRUPT]);
+		TendInterval		= getStatValue(0.2f, 0f, info.values[(int)STAT_TYPE.INTERRUPT]);
 		
 		// Used as a squared distance, since it is compared against sqrMagnitude.
 		IntercetSqrt		= CSingleton<CSoccerParam>.Instance.Sqrt(CSceneSingleton<CSoccerPitch>.Instance.RegionWidth);
-		IntercetSqrt		*= getStatValue(0.6f, 0.9f, info.values[(int)SkillType.INTERRUPT]);
+		IntercetSqrt		*= getStatValue(0.6f, 0.9f, info.values[(int)STAT_TYPE.INTERRUPT]);
 		// This multiplies the existing value in place, so each call to SetStat scales speed again.
-		_SpeedForce			*= getStatValue(0.3f, 1f, info.values[(int)SkillType.INTERRUPT]);
+		_SpeedForce			*= getStatValue(0.3f, 1f, info.values[(int)STAT_TYPE.INTERRUPT]);
 	}
 	
 	public override string GetStateName()
@@ -513,7 +516,7 @@ public class CGoalKeeper : CPlayerBase
 		_jumpCatchTime				= Time.time;
 		_jumpPeakTime				= Time.time + matchTime;
 		_jumpStartTime				= Time.time + CSingleton<CSoccerParam>.Instance.JumpStartTime[type];
-		_jumpStartTime				= Mathf.Clamp(_jumpStartTime, _jumpPeakTime - 0.05f, _jumpStartTime);
+		_jumpStartTime				= Mathf.Clamp(_jumpStartTime, _jumpCatchTime, _jumpPeakTime - 0.05f);
 		//	MatchTimeだけで飛ばせる速度
 		
 		_jumpVelocity				= matchDiff / (_jumpPeakTime - _jumpStartTime) * (JumpLevel);

@@ -284,7 +284,7 @@ public class CSoccerTeam : MonoBehaviour {
 	/// <summary>
 	/// Picks the target farthest from Players[0]. On a tie the earlier target stays.
 	/// </summary>
-	private Vector3 FindBestShootTarget(){
+	public Vector3 FindBestShootTarget(){
 		Vector3 result = HomeGoal;
 		float longestDis = float.MinValue;
 		Vector3 from = Players[0].Pos();

@@ -64,3 +64,22 @@ public enum PlayerPart {
 	LEFT_SHOE_PART,
 	RIGHT_SHOE_PART,
 }
+
+public enum CGameState {
+	GAME_READY,
+}
+
+public enum BallControl {
+	None,
+	Dribble,
+	Catch,
+}
+
+/// <summary>
+/// What NeedCatchBall answers: no catch, a side step (1) or a dive (2).
+/// </summary>
+public enum enIsCatch {
+	JUMP_NO = 0,
+	JUMP_WALK = 1,
+	JUMP_JUMP = 2,
+}

@@ -78,7 +78,7 @@ public class HUDFPS : MonoBehaviour
 		{
 			str = player.GetStateName() + "-" + player.CurrentAnimation;
 
-			if(player.Team.TeamColor == TeamColors.Red)
+			if(player.Team.TeamColor == CSoccerTeam.SoccerColor.A)
 			{
 				x = 100;
 				first += boxHeight;

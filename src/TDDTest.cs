@@ -32,9 +32,9 @@ public class TestCategory {
 		CGoalKeeper goalKeeper = null;
 		CFieldPlayer Alonso = null, Beckham = null;
 		
-		goalKeeper = CSceneSingleton<CSoccerPitch>.Instance._team[(int)TeamColors.Red].Players[0] as CGoalKeeper;
-		Alonso = CSceneSingleton<CSoccerPitch>.Instance._team[(int)TeamColors.Red].Players[1] as CFieldPlayer;
-		Beckham = CSceneSingleton<CSoccerPitch>.Instance._team[(int)TeamColors.Blue].Players[1] as CFieldPlayer;
+		goalKeeper = CSceneSingleton<CSoccerPitch>.Instance._team[(int)CSoccerTeam.SoccerColor.A].Players[0] as CGoalKeeper;
+		Alonso = CSceneSingleton<CSoccerPitch>.Instance._team[(int)CSoccerTeam.SoccerColor.A].Players[1] as CFieldPlayer;
+		Beckham = CSceneSingleton<CSoccerPitch>.Instance._team[(int)CSoccerTeam.SoccerColor.B].Players[1] as CFieldPlayer;
 		goalKeeper.Stop();
 		Alonso.Stop();
 		Beckham.Stop();
