@@ -68,6 +68,7 @@ public class CPlayerBase : MonoBehaviour {
 	protected virtual void Update() {
 		CSoccerPitch pitch = CSceneSingleton<CSoccerPitch>.Instance;
 		Vector3 velocity = Vector3.zero;
+		Vector3 facing = Vector3.zero;
 		float speed = _SpeedForce * _speedRatio * (IsTackle() ? 1.8f : 1f) * (pitch.BallPlayer == this ? DribbleRatio() : 1f);
 
 		if (IsStunned()) {
@@ -85,9 +86,12 @@ public class CPlayerBase : MonoBehaviour {
 			}
 			Vector3 diff = target - Pos();
 			diff.y = 0f;
-			// Arriving slows down within a unit of the target.
+			// Arriving slows down within a unit of the target; pursuing stops short of the ball,
+			// facing it.
 			float slow = (_behaviour == Behaviour.Pursuit) ? 1f : Mathf.Clamp(diff.magnitude, 0f, 1f);
-			velocity = (diff.magnitude < 0.05f) ? Vector3.zero : diff.normalized * speed * slow;
+			float stop = (_behaviour == Behaviour.Pursuit) ? 0.3f : 0.05f;
+			velocity = (diff.magnitude < stop) ? Vector3.zero : diff.normalized * speed * slow;
+			facing = diff;
 		}
 
 		Vector3 p = _t.position + velocity * Time.deltaTime;
@@ -103,7 +107,7 @@ public class CPlayerBase : MonoBehaviour {
 			rigidbody.velocity = velocity;
 		}
 
-		Face((LookAt != NoLook) ? LookAt - Pos() : velocity);
+		Face((LookAt != NoLook) ? LookAt - Pos() : (velocity != Vector3.zero) ? velocity : facing);
 		if (pitch.BallPlayer == this) {
 			carryBall();
 		}

@@ -334,7 +334,7 @@ namespace UnityEngine
 					return Delegate.CreateDelegate(d.GetType(), map[t], d.Method);
 			}
 			Type type = value.GetType();
-			if (!type.IsValueType && type.IsSerializable)
+			if (!type.IsValueType && type.IsDefined(typeof(SerializableAttribute), false))
 			{
 				object copy = Activator.CreateInstance(type, true);
 				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
