@@ -80,7 +80,7 @@ public class ProcessTests
 		Assert.All(Enumerable.Range(0, 4), i => Assert.NotEqual(teams[2 * i].Win, teams[2 * i + 1].Win));
 
 		Setting.ProcessTounament(0, 1, false, true);
-		Assert.Equal(0, teams[0].Win - 1);
+		Assert.Equal(1, teams[0].Win);
 		Assert.Equal(0, User.GetTournamentWinCount("kor"));
 
 		foreach (TournamentTeam t in teams) t.Win = 0;
