@@ -316,9 +316,7 @@ public class CPlayerBase : MonoBehaviour {
 	}
 
 	protected void Jump(float speed) {
-		if (_t.position.y <= 0f) {
-			_verticalSpeed = speed;
-		}
+		_verticalSpeed = speed;
 	}
 
 	private void carryBall() {

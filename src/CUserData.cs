@@ -146,20 +146,20 @@ public class CUserData {
 		return GetPlayInfo(name).SurvivalBestRound;
 	}
 
-	public int GetTournamentWinCharacter() {
+	private int countCharacters(System.Predicate<CCharacterPlayInfo> match) {
 		int n = 0;
 		foreach (CCharacterPlayInfo info in PlayInfo.Values) {
-			n += 0 < info.TournamentWin ? 1 : 0;
+			n += match(info) ? 1 : 0;
 		}
 		return n;
 	}
 
+	public int GetTournamentWinCharacter() {
+		return countCharacters(info => 0 < info.TournamentWin);
+	}
+
 	public int GetSurvivalWinCharacter() {
-		int n = 0;
-		foreach (CCharacterPlayInfo info in PlayInfo.Values) {
-			n += 0 < info.SurvivalWin ? 1 : 0;
-		}
-		return n;
+		return countCharacters(info => 0 < info.SurvivalWin);
 	}
 
 	public int GetMaxUpgradeCount() {
@@ -192,10 +192,7 @@ public class CUserData {
 	/// others n characters with a survival win.
 	/// </summary>
 	public void UnlockChacracter(string name) {
-		int arcadeClear = 0;
-		foreach (CCharacterPlayInfo info in PlayInfo.Values) {
-			arcadeClear += CGameData.TOTAL_LEAGUE <= info.ArcadeLeage ? 1 : 0;
-		}
+		int arcadeClear = countCharacters(info => CGameData.TOTAL_LEAGUE <= info.ArcadeLeage);
 		int survivalWin = GetSurvivalWinCharacter();
 
 		List<CCharacter> characters = CPlayerSetting.Instance.GameData.Characters;
