@@ -116,9 +116,17 @@ public static partial class Scenes
 		game.Reward = reward;
 
 		Camera uiCamera = Obj("UICamera", ui).AddComponent<Camera>();
+		uiCamera.orthographic = true;
 		CNGUIObject nameTag = Label(uiCamera.gameObject, "NameTag", "YOU").gameObject.AddComponent<CNGUIObject>();
 		nameTag.Target = teamA.Players[1];
 		nameTag.offset = new Vector3(0, 2.5f, 0);
+
+		GameObject ballCamera = Obj("BallCamera");
+		ballCamera.transform.position = new Vector3(0, 20, -8);
+		ballCamera.AddComponent<Camera>().gameObject.AddComponent<CBallCamera>().Target = ball.transform;
+		GameObject goalCamera = Obj("GoalCamera");
+		goalCamera.transform.position = new Vector3(30, 3, 0);
+		goalCamera.AddComponent<Camera>().gameObject.AddComponent<CGoalCamera>().target = ball.transform;
 
 		Obj("HUDFPS").AddComponent<GUIText>().gameObject.AddComponent<HUDFPS>();
 		Obj("TestShoot").AddComponent<TestShoot>();

@@ -193,6 +193,8 @@ public static partial class Scenes
 		var parts = new List<string> { new string(' ', depth * 2) + go.name };
 		UILabel label = go.GetComponent<UILabel>();
 		if (label != null) parts.Add("\"" + label.text.Replace("\n", "\\n") + "\"");
+		GUIText guiText = go.GetComponent<GUIText>();
+		if (guiText != null) parts.Add("\"" + guiText.text + "\"");
 		UISprite sprite = go.GetComponent<UISprite>();
 		if (sprite != null && sprite.enabled) parts.Add("sprite=" + sprite.spriteName);
 		UIToggle toggle = go.GetComponent<UIToggle>();

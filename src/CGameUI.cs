@@ -77,8 +77,9 @@ public class CGameUI : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// A goal for scorer. In survival A's goal beats a nation and B's costs a ball; survival ends
-	/// by its result and sudden death with this goal. Otherwise play kicks off again.
+	/// A goal for scorer. In survival A's goal beats a nation, whose successor comes in, and B's
+	/// costs a ball; survival ends by its result and sudden death with this goal. Otherwise play
+	/// kicks off again.
 	/// </summary>
 	public void Goal(CSoccerTeam scorer) {
 		CSoccerPitch pitch = CSceneSingleton<CSoccerPitch>.Instance;
@@ -103,6 +104,16 @@ public class CGameUI : MonoBehaviour {
 				if (scorer.Score < setting.SurvivalNations.Count) {
 					setting.SelectedCharacter[1] = setting.SurvivalNations[scorer.Score];
 					showNation(NameB, FlagB, setting.SelectedCharacter[1]);
+					// The nation that comes in plays its own character at its round's stat.
+					CStatInfo stat = new CStatInfo();
+					for (int i = 0; i < CStatDefine.MAX_STAT; i++) {
+						stat.values[i] = setting.SurvivalStat[scorer.Score];
+					}
+					foreach (CPlayerBase player in scorer.Opponent.Players) {
+						player.SetStat(stat);
+						player.LoadCharacter();
+					}
+					((CFieldPlayer)scorer.Opponent.Players[1]).BuildWeapon();
 				}
 			} else {
 				pitch.SurvivalBall--;

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The ball. It follows its holder, bounces back from the pitch's sides and scores in a goal box.
+/// The ball. It follows its holder, bounces back from the pitch's sides and scores when it goes
+/// into a goal box through the goal mouth.
 /// </summary>
 public class CSoccerBall : MonoBehaviour {
 	public float Radius = 0.2f;
@@ -9,6 +10,11 @@ public class CSoccerBall : MonoBehaviour {
 	/// Slowing per second while the ball rolls on the ground.
 	/// </summary>
 	public float RollFriction = 0.6f;
+	/// <summary>
+	/// In play on the pitch side of the goal lines. Beyond a line the ball stays in play only in
+	/// the goal mouth, between the posts and under the bar; only a ball in play scores.
+	/// </summary>
+	private bool _inPlay = true;
 
 	public Vector3 Pos() {
 		return transform.position;
@@ -42,6 +48,12 @@ public class CSoccerBall : MonoBehaviour {
 		}
 		transform.position = p;
 		rigidbody.velocity = v;
+		Transform goal = CSceneSingleton<CSoccerPitch>.Instance._team[(p.x < 0f) ? 0 : 1].GoalBox;
+		if (Mathf.Abs(p.x) <= CSoccerPitch.FieldWidth * 0.5f) {
+			_inPlay = true;
+		} else if (Mathf.Abs(p.z - goal.position.z) > goal.lossyScale.z * 0.5f || p.y > goal.position.y + goal.lossyScale.y * 0.5f) {
+			_inPlay = false;
+		}
 	}
 
 	void OnTriggerEnter(Collider other) {
@@ -58,7 +70,7 @@ public class CSoccerBall : MonoBehaviour {
 			return;
 		}
 		foreach (CSoccerTeam team in pitch._team) {
-			if (other.transform == team.GoalBox) {
+			if (other.transform == team.GoalBox && _inPlay) {
 				pitch.GameUI.Goal(team.Opponent);
 			}
 		}

@@ -28,7 +28,8 @@ public class CTeamState : CState<CSoccerTeam> {
 
 /// <summary>
 /// Kick-off: the ball goes on the centre spot and everybody home. Once both teams are home the
-/// game is on. Players still away after 3 s are put home.
+/// game is on and the kick-off team's field player has the ball. Players still away after 3 s
+/// are put home.
 /// </summary>
 public class CTeamEnter : CTeamState {
 	private static CTeamEnter _instance;
@@ -63,6 +64,9 @@ public class CTeamEnter : CTeamState {
 			}
 			pitch.GameOn = true;
 			pitch.StartTime = Time.time;
+			// The team whose turn it is kicks off with the ball; HaveBall moves both teams on.
+			pitch.BallPlayer = pitch._team[(int)pitch.NextAttackTeam].Players[1];
+			return;
 		}
 		team.GetFSM().ChangeState(team.HasBall() ? (CState<CSoccerTeam>)CAttacking.Instance : CDefending.Instance);
 	}

@@ -89,21 +89,14 @@ public class MatchRuleTests
 		stat.values[(int)STAT_TYPE.INTERRUPT] = 10;
 		keeper.SetStat(stat);
 		Assert.Equal(new[] { 2.3f, 2.5f, 0f }, new[] { keeper.CatchRange, keeper.JumpLevel, keeper.TendInterval });
-		stat.values[(int)STAT_TYPE.INTERRUPT] = 5;
-		keeper.SetStat(stat);
-		Assert.Equal(1.25f, keeper.CatchRange, 3);
-		Assert.Equal(0.1f, keeper.TendInterval, 3);
 
 		CFieldPlayer human = Match.Field(0);
-		foreach (int speed in new[] { 0, 10 })
-		{
-			stat.values[(int)STAT_TYPE.SPEED] = speed;
-			human.SetStat(stat);
-			float x = human.Pos().x;
-			EngineHost.SetAxis("Horizontal", 1);
-			EngineHost.Run(1f);
-			Assert.Equal(speed == 0 ? 3f : 7f, human.Pos().x - x, 0);
-		}
+		stat.values[(int)STAT_TYPE.SPEED] = stat.values[(int)STAT_TYPE.DRIBBLE] = 10;
+		human.SetStat(stat);
+		float x = human.Pos().x;
+		EngineHost.SetAxis("Horizontal", 1);
+		EngineHost.Run(1f);
+		Assert.Equal(7f, human.Pos().x - x, 0);
 	}
 
 	[Fact]

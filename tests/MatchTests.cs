@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static TestGame;
@@ -16,6 +17,7 @@ static class Match
 		Boot();
 		Setting.Mode = mode;
 		Setting.SurvivalNations.AddRange(Setting.GameData.Characters.Skip(1).Select(c => c.code));
+		Setting.SurvivalStat.AddRange(Setting.SurvivalNations.Select((c, i) => Mathf.Clamp(7 + i, 7, 10)));
 		Setting.SelectedCharacter[1] = mode == GameMode.SurvivalMode ? Setting.SurvivalNations[0] : "usa";
 		if (mode == GameMode.QuickMode) Setting.SelectedQuick = Setting.GameData.QuickLevel[2];
 		Setting.InitPlayer();
@@ -67,7 +69,7 @@ public class MatchTests
 		EngineHost.Run(1.2f);
 		Assert.Equal("1:59", Text("TimeLabel"));
 		Assert.Equal("CTendGoal", Match.Keeper(0).GetStateName());
-		Assert.Equal(CDefending.Instance, Match.Pitch._team[0].GetFSM().CurrentState);
+		Assert.Equal(CAttacking.Instance, Match.Pitch._team[0].GetFSM().CurrentState);
 		Assert.True(Active("ShootButton") && Active("AttackButton") && Active("JumpButton"));
 		NoErrors();
 	}
@@ -130,6 +132,32 @@ public class MatchTests
 	}
 
 	[Fact]
+	public void TheTeamThatConcededKicksOff()
+	{
+		Match.Play();
+		Assert.Same(Match.Field(0), Match.Pitch.BallPlayer);
+		Match.ScoreAgainst(1);
+		Match.RunUntil(() => Match.Pitch.GameOn, 8);
+		Assert.Same(Match.Field(1), Match.Pitch.BallPlayer);
+		Match.ScoreAgainst(0);
+		Match.RunUntil(() => Match.Pitch.GameOn, 8);
+		Assert.Same(Match.Field(0), Match.Pitch.BallPlayer);
+	}
+
+	[Fact]
+	public void OnlyABallFromThePitchScoresThroughTheGoalMouth()
+	{
+		Match.Play();
+		Match.Pitch.BallPlayer = null;
+		Match.Ball.transform.position = new Vector3(-25.2f, 0.5f, -5.8f);
+		Match.Ball.rigidbody.velocity = new Vector3(0, 0, 10);
+		EngineHost.Run(0.5f);
+		Assert.Equal(0, Match.Pitch._team[1].Score);
+		Match.ScoreAgainst(0);
+		Assert.Equal(1, Match.Pitch._team[1].Score);
+	}
+
+	[Fact]
 	public void TheClockEndsTheMatchWithTheArcadeResultAndTheReward()
 	{
 		Match.Play();
@@ -184,6 +212,11 @@ public class MatchTests
 		Match.ScoreAgainst(1);
 		Assert.Equal(Setting.SurvivalNations[1], Setting.SelectedCharacter[1]);
 		Assert.Equal(Localization.Get(Setting.SurvivalNations[1].ToUpper()), Text("NameB"));
+		CFieldPlayer next = Match.Field(1);
+		System.Func<System.Type, string, object> field = (type, name) => type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(next);
+		Assert.Equal(3f + 4f * Setting.SurvivalStat[1] / 10, (float)field(typeof(CPlayerBase), "_SpeedForce"), 3);
+		Assert.Equal(2, ((CWeaponInfo)field(typeof(CFieldPlayer), "_weapon")).no);
+		Assert.Equal(1.05f, next.transform.localScale.x, 3);
 		for (int ball = 3; ball > 0; ball--)
 		{
 			Match.RunUntil(() => Match.Pitch.GameOn, 8);

@@ -69,11 +69,15 @@ namespace UnityEngine
 		public void Clear() { }
 	}
 
-	/// <summary>A pinhole camera looking along its forward axis onto a fixed 960 x 640 screen.</summary>
+	/// <summary>
+	/// A pinhole camera looking along its forward axis onto a fixed 960 x 640 screen. An orthographic
+	/// one, as NGUI's UI camera, maps half the screen height to one unit.
+	/// </summary>
 	public class Camera : Behaviour
 	{
 		public const float ScreenWidth = 960, ScreenHeight = 640;
 		public float fieldOfView = 60f;
+		public bool orthographic;
 		public static Camera[] allCameras
 		{
 			get { return EngineHost.ActiveObjects().SelectMany(g => g.components.OfType<Camera>()).Where(c => c.enabled).ToArray(); }
@@ -87,6 +91,8 @@ namespace UnityEngine
 		}
 		public Vector3 ScreenToWorldPoint(Vector3 position)
 		{
+			if (orthographic)
+				return transform.position + transform.rotation * new Vector3((position.x - ScreenWidth / 2) / (ScreenHeight / 2), (position.y - ScreenHeight / 2) / (ScreenHeight / 2), position.z);
 			Vector3 p = new Vector3((position.x - ScreenWidth / 2) * position.z / Focal, (position.y - ScreenHeight / 2) * position.z / Focal, position.z);
 			return transform.position + transform.rotation * p;
 		}
