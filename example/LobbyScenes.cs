@@ -175,12 +175,15 @@ public static partial class Scenes
 
 		scene.CommentLabel = Label(ui, "CommentLabel");
 		scene.CommentLabel.gameObject.AddComponent<UILocalize>();
+		CCostumeProgress costumeProgress = Obj("CostumeProgress", ui).AddComponent<UIProgressBar>().gameObject.AddComponent<CCostumeProgress>();
+		costumeProgress.MinValue = 0.1f;
+		costumeProgress.MaxValue = 0.9f;
 		scene.UpgradeTip = Label(ui, "UpgradeTip", "Tap + to raise a stat").gameObject;
 		scene.UpgradeTip.SetActive(false);
 		Button(ui, "BackButton", scene.OnClickBack, "Back");
 	}
 
-	/// <summary>The products the store's console lists: gem packs and the characters but the free one.</summary>
+	/// <summary>The products the store's console lists: gem packs and the characters but the free one and "boy".</summary>
 	static void StoreProducts()
 	{
 		var products = AndroidInAppPurchaseManager.instance.inventory.products;
@@ -193,7 +196,7 @@ public static partial class Scenes
 				price = "US$" + (gem.Item3 / 100f).ToString("0.00"),
 				priceAmountMicros = gem.Item3 * 10000L,
 			});
-		foreach (CCharacter c in CPlayerSetting.Instance.GameData.Characters.Skip(1))
+		foreach (CCharacter c in CPlayerSetting.Instance.GameData.Characters.Skip(1).Where(c => c.code != "boy"))
 			products.Add(new GoogleProductTemplate { SKU = "id_chr_" + c.code + "_1", title = c.code.ToUpper(), price = "US$0.99", priceAmountMicros = 990000 });
 	}
 

@@ -147,8 +147,10 @@ public static partial class Scenes
 		Label(unlock.gameObject, "GemPrice");
 		start.UnlockDialogPrefab = unlock.gameObject;
 
-		start.GooglePlayPrefab = Dialog<CDialog>(templates, "GooglePlayDialog",
-			"LoginButton", "LogoutButton", "AchieveButton", "LeaderButton", "CancelButton").gameObject;
+		// CStart wires these four buttons itself when it opens the dialog; only Cancel is the dialog's.
+		start.GooglePlayPrefab = Dialog<CDialog>(templates, "GooglePlayDialog", "CancelButton").gameObject;
+		foreach (string button in new[] { "LoginButton", "LogoutButton", "AchieveButton", "LeaderButton" })
+			Button(start.GooglePlayPrefab, button, null, button.Replace("Button", ""));
 	}
 
 	// ---- commands ----
@@ -193,6 +195,8 @@ public static partial class Scenes
 		var parts = new List<string> { new string(' ', depth * 2) + go.name };
 		UILabel label = go.GetComponent<UILabel>();
 		if (label != null) parts.Add("\"" + label.text.Replace("\n", "\\n") + "\"");
+		foreach (AudioSource source in go.GetComponents<AudioSource>())
+			if (source.isPlaying) parts.Add("playing " + source.clip.name + " volume=" + source.volume.ToString("0.00"));
 		GUIText guiText = go.GetComponent<GUIText>();
 		if (guiText != null) parts.Add("\"" + guiText.text + "\"");
 		UISprite sprite = go.GetComponent<UISprite>();

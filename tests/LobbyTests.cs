@@ -310,8 +310,9 @@ public class SurvivalAndTournamentTests
 		Load("SurvivalScene");
 		Assert.False(Scenes.Find("NextButton").GetComponent<UIButton>().isEnabled);
 		EngineHost.Run(6f);
-		Assert.Equal(14, Setting.SurvivalNations.Count);
-		Assert.Equal(Setting.SurvivalNations[13].ToUpper(), Scenes.Find("SurvivalGrid").transform.GetChild(13).gameObject.transform.FindChild("Back/Label").GetComponent<UILabel>().text);
+		Assert.Equal(15, Setting.SurvivalNations.Count);
+		Assert.DoesNotContain("boy", Setting.SurvivalNations);
+		Assert.Equal(Setting.SurvivalNations[14].ToUpper(), Scenes.Find("SurvivalGrid").transform.GetChild(14).gameObject.transform.FindChild("Back/Label").GetComponent<UILabel>().text);
 		Assert.True(Scenes.Find("SpinButton").GetComponent<UIButton>().isEnabled);
 		Click("SpinButton");
 		Assert.Equal(55, User.Gold);
@@ -338,7 +339,7 @@ public class SurvivalAndTournamentTests
 		Assert.False(Active("RewardPanel(Clone)/Trophy1"));
 		Click("RewardPanel(Clone)/OkButton");
 		EngineHost.Run(6f);
-		Assert.Equal(14, Setting.SurvivalNations.Count);
+		Assert.Equal(15, Setting.SurvivalNations.Count);
 	}
 
 	[Fact]

@@ -16,7 +16,7 @@ static class Match
 	{
 		Boot();
 		Setting.Mode = mode;
-		Setting.SurvivalNations.AddRange(Setting.GameData.Characters.Skip(1).Select(c => c.code));
+		Setting.SurvivalNations.AddRange(Setting.GameData.Characters.Skip(1).SkipLast(1).Select(c => c.code));
 		Setting.SurvivalStat.AddRange(Setting.SurvivalNations.Select((c, i) => Mathf.Clamp(7 + i, 7, 10)));
 		Setting.SelectedCharacter[1] = mode == GameMode.SurvivalMode ? Setting.SurvivalNations[0] : "usa";
 		if (mode == GameMode.QuickMode) Setting.SelectedQuick = Setting.GameData.QuickLevel[2];

@@ -50,7 +50,7 @@ public class ProcessTests
 	public void SurvivalPaysByRoundAndCountsAFullRun()
 	{
 		Boot();
-		Setting.SurvivalNations.AddRange(Setting.GameData.Characters.Skip(1).Select(c => c.code));
+		Setting.SurvivalNations.AddRange(Setting.GameData.Characters.Skip(1).SkipLast(1).Select(c => c.code));
 		Setting.ProcessSurvival(3, 1, 0);
 		Assert.Equal(30, User.Gold);
 		Assert.Equal(3, User.GetSurvivalBestRound("kor"));

@@ -9,7 +9,7 @@ public class ProfileTests
 	{
 		Boot();
 		CGameData data = Setting.GameData;
-		Assert.Equal(15, data.Characters.Count);
+		Assert.Equal(16, data.Characters.Count);
 		Assert.Equal("kor", data.Characters[0].code);
 		Assert.Equal(new[] { 5, 5, 5 }, data.LeageStageCount);
 		Assert.Equal("esp", data.ArcadeStage[3001].nation);

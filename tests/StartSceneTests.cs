@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static TestGame;
@@ -120,5 +121,18 @@ public class StartSceneTests
 		Click("GooglePlayDialog(Clone)/LogoutButton");
 		Assert.Equal(GPConnectionState.STATE_DISCONNECTED, GooglePlayConnection.state);
 		Assert.False(User.GooglePlayAutoLogin);
+	}
+
+	[Fact]
+	public void ADialogQueuedBehindGooglePlayKeepsTheGamePausedAfterLeader()
+	{
+		Boot();
+		Click("GameCenterButton");
+		EngineHost.Key(KeyCode.Escape);
+		EngineHost.Run(0.1f);
+		Click("GooglePlayDialog(Clone)/LeaderButton");
+		Assert.Equal("Exit?", Text("CommonDialog(Clone)/Message"));
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Single(Scenes.Find("PopupPanel").transform.Cast<Transform>(), t => t.gameObject.activeSelf);
 	}
 }

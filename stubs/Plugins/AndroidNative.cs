@@ -95,13 +95,13 @@ public class GPAchievement
 	internal GPAchievement(string id) { this.id = id; }
 }
 
-/// <summary>Keeps the submitted score per leaderboard and the unlocked achievements; the Show calls print them.</summary>
+/// <summary>Keeps the best submitted score per leaderboard and the unlocked achievements; the Show calls print them.</summary>
 public class GooglePlayManager : SA_Singleton<GooglePlayManager>
 {
 	readonly Dictionary<string, long> scores = new Dictionary<string, long>();
 	readonly Dictionary<string, GPAchievement> achievements = new Dictionary<string, GPAchievement>();
 
-	public void SubmitScoreById(string leaderboardId, long score) { scores[leaderboardId] = score; }
+	public void SubmitScoreById(string leaderboardId, long score) { scores[leaderboardId] = System.Math.Max(score, scores.GetValueOrDefault(leaderboardId)); }
 	public GPAchievement GetAchievement(string achievementId)
 	{
 		return achievements.TryGetValue(achievementId, out GPAchievement a) ? a : null;

@@ -96,6 +96,7 @@ namespace UnityEngine
 			foreach (Component c in components) if (c is T t && !c.destroyed) return t;
 			return null;
 		}
+		public T[] GetComponents<T>() where T : Component { return components.OfType<T>().Where(c => !c.destroyed).ToArray(); }
 		public T GetComponentInChildren<T>() where T : Component
 		{
 			if (!activeInHierarchy) return null;

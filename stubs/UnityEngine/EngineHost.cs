@@ -157,7 +157,7 @@ namespace UnityEngine
 			pendingLevel = null;
 			if (!scenes.TryGetValue(name, out Action builder))
 			{
-				Out.WriteLine("Error: level '" + name + "' is not in the build");
+				Debug.LogError("level '" + name + "' is not in the build");
 				return;
 			}
 			Out.WriteLine("LoadLevel " + name);
