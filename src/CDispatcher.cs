@@ -9,7 +9,7 @@ public class CDispatcher : MonoBehaviour {
 	private List<KeyValuePair<CTelegram, Func<CTelegram, bool>>> _queue = new List<KeyValuePair<CTelegram, Func<CTelegram, bool>>>();
 
 	public void Dispatch(GameObject sender, GameObject receiver, int msg, float delay, Func<CTelegram, bool> handler) {
-		CTelegram telegram = new CTelegram(sender, receiver, msg, Time.time + delay);
+		CTelegram telegram = new CTelegram(receiver, msg, Time.time + delay);
 		if (delay <= 0.0f) {
 			handler(telegram);
 		} else {
@@ -23,10 +23,7 @@ public class CDispatcher : MonoBehaviour {
 				continue;
 			}
 			_queue.Remove(item);
-			// A receiver that is gone gets nothing.
-			if (item.Key.Receiver != null) {
-				item.Value(item.Key);
-			}
+			item.Value(item.Key);
 		}
 	}
 }

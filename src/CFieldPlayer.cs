@@ -80,10 +80,7 @@ public class CFieldPlayer : CPlayerBase {
 	public void BuildWeapon() {
 		CPlayerSetting setting = CMonoSingleton<CPlayerSetting>.Instance;
 		CCharacter character = CPlayerSetting.FindCharacter(setting.SelectedCharacter[Team.Index]);
-		_weapon = setting.GameData.Weapons.Find(w => character != null && w.no.ToString() == character.weapon);
-		if (_weapon == null) {
-			_weapon = setting.GameData.Weapons[0];
-		}
+		_weapon = setting.GameData.Weapons.Find(w => w.no.ToString() == character.weapon);
 	}
 
 	/// <summary>
@@ -224,7 +221,12 @@ public class CWait : CFieldState {
 	private static CWait _instance;
 
 	public static CWait Instance {
-		get { return _instance ?? (_instance = new CWait()); }
+		get {
+			if (_instance == null) {
+				_instance = new CWait();
+			}
+			return _instance;
+		}
 	}
 
 	public override void Enter(CFieldPlayer player) {
@@ -237,7 +239,12 @@ public class CGoHome : CFieldState {
 	private static CGoHome _instance;
 
 	public static CGoHome Instance {
-		get { return _instance ?? (_instance = new CGoHome()); }
+		get {
+			if (_instance == null) {
+				_instance = new CGoHome();
+			}
+			return _instance;
+		}
 	}
 
 	public override float GetInterval(CFieldPlayer player) {
@@ -263,7 +270,12 @@ public class CChaseBall : CFieldState {
 	private static CChaseBall _instance;
 
 	public static CChaseBall Instance {
-		get { return _instance ?? (_instance = new CChaseBall()); }
+		get {
+			if (_instance == null) {
+				_instance = new CChaseBall();
+			}
+			return _instance;
+		}
 	}
 
 	public override void Execute(CFieldPlayer player) {
@@ -293,7 +305,12 @@ public class CDribble : CFieldState {
 	private static CDribble _instance;
 
 	public static CDribble Instance {
-		get { return _instance ?? (_instance = new CDribble()); }
+		get {
+			if (_instance == null) {
+				_instance = new CDribble();
+			}
+			return _instance;
+		}
 	}
 
 	public override void Execute(CFieldPlayer player) {

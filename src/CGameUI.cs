@@ -26,8 +26,6 @@ public class CGameUI : MonoBehaviour {
 	public CReward Reward;
 	public float KickOffDelay = 3f;
 
-	private bool _ended;
-
 	void Awake() {
 		MainCamera = MainView;
 		JumpCamera = JumpView;
@@ -143,10 +141,6 @@ public class CGameUI : MonoBehaviour {
 	}
 
 	private void endMatch() {
-		if (_ended) {
-			return;
-		}
-		_ended = true;
 		CSoccerPitch pitch = CSceneSingleton<CSoccerPitch>.Instance;
 		CPlayerSetting setting = CMonoSingleton<CPlayerSetting>.Instance;
 		pitch.GameOn = false;

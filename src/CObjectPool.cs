@@ -94,7 +94,7 @@ public static class ObjectPool
 
 	public static void CreatePool<T>(this T prefab, int initialPoolSize) where T : Component
 	{
-		if (!pools.ContainsKey(prefab.gameObject) || pools[prefab.gameObject] == null)
+		if (!pools.ContainsKey(prefab.gameObject))
 		{
 			pools[prefab.gameObject] = new CObjectPool(prefab.gameObject, initialPoolSize);
 		}

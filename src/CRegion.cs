@@ -7,8 +7,6 @@ public class CRegion {
 	public static float MaxScore = 100f;
 
 	public int Index;
-	public int X;
-	public int Z;
 	public Vector3 LeftTop;
 	public Vector3 RightBottom;
 	public Vector3 Center;
@@ -19,8 +17,6 @@ public class CRegion {
 		Index = index;
 		LeftTop = leftTop;
 		RightBottom = rightBottom;
-		X = x;
-		Z = z;
 		Center = (leftTop + rightBottom) * 0.5f;
 	}
 

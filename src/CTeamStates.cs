@@ -35,7 +35,12 @@ public class CTeamEnter : CTeamState {
 	private static CTeamEnter _instance;
 
 	public static CTeamEnter Instance {
-		get { return _instance ?? (_instance = new CTeamEnter()); }
+		get {
+			if (_instance == null) {
+				_instance = new CTeamEnter();
+			}
+			return _instance;
+		}
 	}
 
 	public override void Enter(CSoccerTeam team) {
@@ -81,7 +86,12 @@ public class CAttacking : CTeamState {
 	private static CAttacking _instance;
 
 	public static CAttacking Instance {
-		get { return _instance ?? (_instance = new CAttacking()); }
+		get {
+			if (_instance == null) {
+				_instance = new CAttacking();
+			}
+			return _instance;
+		}
 	}
 
 	public override void Enter(CSoccerTeam team) {
@@ -106,7 +116,12 @@ public class CDefending : CTeamState {
 	private static CDefending _instance;
 
 	public static CDefending Instance {
-		get { return _instance ?? (_instance = new CDefending()); }
+		get {
+			if (_instance == null) {
+				_instance = new CDefending();
+			}
+			return _instance;
+		}
 	}
 
 	public override void Enter(CSoccerTeam team) {

@@ -50,7 +50,7 @@ public class CharacterSceneTests
 		Click("PlayerSlotGrid/jpn");
 		Click("BuyButton");
 		Click("UnlockDialog(Clone)/OkButton");
-		Assert.NotNull(CPlayerSetting.FindUserCharacter("jpn"));
+		Assert.Equal("LV1_HEAD_ITEM_jpn", CPlayerSetting.FindUserCharacter("jpn").Head);
 		Assert.Equal(5, User.Gem);
 		Assert.Equal("5", Text("GemLabel"));
 		Assert.True(Active("RoomButton"));
@@ -380,6 +380,7 @@ public class SurvivalAndTournamentTests
 		Setting.ProcessTounament(3, 0, false, true);
 		Setting.ProcessTounament(1, 0, false, true);
 		Assert.Equal(100, User.Gold);
+		Assert.Equal(1, User.GetTournamentWinCount("kor"));
 		Load("Tournament");
 		EngineHost.Run(8f);
 		Assert.Equal("Winner's prize", Text("RewardPanel(Clone)/Label"));

@@ -67,12 +67,10 @@ public class MatchRuleTests
 	{
 		Boot();
 		var got = new System.Collections.Generic.List<int>();
-		GameObject receiver = new GameObject("Receiver"), gone = new GameObject("Gone");
+		GameObject receiver = new GameObject("Receiver");
 		CDispatcher dispatcher = CSceneSingleton<CDispatcher>.Instance;
 		dispatcher.Dispatch(null, receiver, 1, 0f, t => { got.Add(t.Msg); return true; });
 		dispatcher.Dispatch(null, receiver, 2, 0.5f, t => { got.Add(t.Msg); return true; });
-		dispatcher.Dispatch(null, gone, 3, 0.2f, t => { got.Add(t.Msg); return true; });
-		UnityEngine.Object.Destroy(gone);
 		Assert.Equal(new[] { 1 }, got);
 		EngineHost.Run(0.4f);
 		Assert.Equal(new[] { 1 }, got);
@@ -111,7 +109,7 @@ public class MatchRuleTests
 		CFieldPlayer a = Match.Field(0), b = Match.Field(1);
 		b.IsHuman = true;
 		EngineHost.Run(1f);
-		System.Action<float, float, float, Vector3> place = (ax, bx, ballSpeed, aFaces) =>
+		System.Func<float, float, float, Vector3, CPlayerBase> holder = (ax, bx, ballSpeed, aFaces) =>
 		{
 			Match.Pitch.BallPlayer = null;
 			Match.Ball.transform.position = new Vector3(0, 0.2f, 12);
@@ -123,22 +121,15 @@ public class MatchRuleTests
 			Match.Ball.transform.position = new Vector3(0, 0.2f, 0);
 			Match.Ball.rigidbody.velocity = new Vector3(0, 0, ballSpeed);
 			EngineHost.Run(0.1f);
+			return Match.Pitch.BallPlayer;
 		};
-		place(-1f, 1.2f, 0, Vector3.right);
-		Assert.Same(a, Match.Pitch.BallPlayer);
+		Assert.Same(a, holder(-1f, 1.2f, 0, Vector3.right));
 		b.transform.position = new Vector3(0.3f, 0, 0);
 		b.Tackle();
 		EngineHost.Run(0.1f);
 		Assert.Same(b, Match.Pitch.BallPlayer);
-		a.transform.position = Match.Ball.Pos() + new Vector3(-0.2f, 0, 0);
-		EngineHost.Run(0.2f);
-		Assert.Same(b, Match.Pitch.BallPlayer);
-
-		place(-1f, 1.2f, 0, -Vector3.right);
-		Assert.Same(b, Match.Pitch.BallPlayer);
-		place(-2f, 2f, 0, Vector3.right);
-		Assert.Null(Match.Pitch.BallPlayer);
-		place(-1f, 1.2f, 9f, Vector3.right);
-		Assert.Null(Match.Pitch.BallPlayer);
+		Assert.Same(b, holder(-1f, 1.2f, 0, -Vector3.right));
+		Assert.Null(holder(-2f, 2f, 0, Vector3.right));
+		Assert.Null(holder(-1f, 1.2f, 9f, Vector3.right));
 	}
 }

@@ -257,47 +257,56 @@ public class MatchTests
 	}
 
 	[Fact]
-	public void TheHumanMovesShootsTacklesAttacksAndJumps()
+	public void TheHumanRunsByTheInputAxes()
+	{
+		Match.Play();
+		float x = Match.Field(0).Pos().x;
+		EngineHost.SetAxis("Horizontal", 1);
+		EngineHost.Run(0.5f);
+		Assert.True(Match.Field(0).Pos().x > x + 1);
+	}
+
+	[Fact]
+	public void TheShootButtonShootsWithTheBallAndTacklesWithoutIt()
 	{
 		Match.Play();
 		CFieldPlayer human = Match.Field(0), ai = Match.Field(1);
-		Assert.True(human.IsHuman);
-		float x = human.Pos().x;
-		EngineHost.SetAxis("Horizontal", 1);
-		EngineHost.Run(0.5f);
-		EngineHost.SetAxis("Horizontal", 0);
-		Assert.True(human.Pos().x > x + 1);
-
+		Match.Give(human);
+		Click("ShootButton");
+		Assert.Equal(1, Setting.Statics[0, CStatics.SHOOT]);
+		Assert.True(Match.Ball.rigidbody.velocity.x > 10);
 		ai.transform.position = human.Pos() + new Vector3(1, 0, 0);
 		Match.Give(ai);
 		Click("ShootButton");
 		Assert.Equal(1, Setting.Statics[0, CStatics.TACKLE]);
 		Assert.True(human.IsTackle());
+	}
 
-		ai.transform.position = human.Pos() + new Vector3(3, 0, 0);
-		human.transform.rotation = Quaternion.LookRotation(Vector3.right);
+	[Fact]
+	public void TheWeaponStunsAnOpponentInRange()
+	{
+		Match.Play();
+		Match.Field(1).transform.position = Match.Field(0).Pos() + new Vector3(3, 0, 0);
+		Match.Field(0).transform.rotation = Quaternion.LookRotation(Vector3.right);
 		Click("AttackButton");
 		Assert.Equal(1, Setting.Statics[0, CStatics.ATTACK]);
-		Assert.True(ai.IsStunned());
+		Assert.True(Match.Field(1).IsStunned());
+	}
 
-		human.transform.position = new Vector3(12, 0, 0);
-		Match.Give(human);
-		Click("ShootButton");
-		Assert.Equal(1, Setting.Statics[0, CStatics.SHOOT]);
-		Assert.Null(Match.Pitch.BallPlayer);
-		Assert.True(Match.Ball.rigidbody.velocity.x > 10);
-
+	[Fact]
+	public void TheJumpIsFollowedByTheJumpCameraInSlowMotion()
+	{
+		Match.Play();
 		Click("JumpButton");
 		Assert.Equal(1, Setting.Statics[0, CStatics.JUMP]);
-		Assert.True(human.Pos().y > 0);
-		Assert.True(CGameUI.JumpCamera.enabled);
-		Assert.False(CGameUI.MainCamera.enabled);
+		Assert.True(Match.Field(0).Pos().y > 0);
+		Assert.True(CGameUI.JumpCamera.enabled && !CGameUI.MainCamera.enabled);
 		Assert.Equal(0.1f, Time.timeScale);
 		EngineHost.Run(1.6f);
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(CGameUI.MainCamera.enabled);
 		EngineHost.Run(0.5f);
-		Assert.Equal(0f, human.Pos().y);
+		Assert.Equal(0f, Match.Field(0).Pos().y);
 		NoErrors();
 	}
 

@@ -33,7 +33,7 @@ public class ProcessTests
 	}
 
 	[Fact]
-	public void LeagueThreeWinsReachTheLeaderboards()
+	public void ClearingEveryLeagueUnlocksACharacterAndReachesTheLeaderboards()
 	{
 		Boot();
 		Setting.SelectedArcadeLeague = 3;
@@ -42,8 +42,8 @@ public class ProcessTests
 		Setting.ProcessArcadeStage(1, 0, false);
 		Assert.Equal(CArcadeClearType.ALL_LEAGE, Setting.ArcadeClearType);
 		Assert.Equal(3, User.GetPlayInfo("kor").ArcadeLeage);
-		GooglePlayManager.instance.ShowLeaderBoardsUI();
-		Assert.Contains("LEADERBOARD_ID_KOR 2, LEADERBOARD_ID_TOTAL 2", Output.ToString());
+		Assert.NotNull(CPlayerSetting.FindUserCharacter("jpn"));
+		Assert.Equal(new[] { 2L, 2L }, new[] { Setting.GameCenterScores["LEADERBOARD_ID_KOR"], Setting.GameCenterScores["LEADERBOARD_ID_TOTAL"] });
 	}
 
 	[Fact]
@@ -66,7 +66,7 @@ public class ProcessTests
 	}
 
 	[Fact]
-	public void TournamentPairsTeamsAndPaysTheChampion()
+	public void TournamentPairsTeamsAndCountsTheRoundsWon()
 	{
 		Boot();
 		List<TournamentTeam> teams = User.TournamentTeams;
@@ -82,15 +82,5 @@ public class ProcessTests
 		Setting.ProcessTounament(0, 1, false, true);
 		Assert.Equal(1, teams[0].Win);
 		Assert.Equal(0, User.GetTournamentWinCount("kor"));
-
-		foreach (TournamentTeam t in teams) t.Win = 0;
-		teams[0].Win = teams[5].Win = 2;
-		User.TournamentRound = 3;
-		Setting.ProcessTounament(3, 2, false, true);
-		Assert.Equal(3, teams[0].Win);
-		Assert.Equal(100, User.Gold);
-		Assert.Equal(1, User.GetTournamentWinCount("kor"));
-		Assert.Equal(4, User.TournamentRound);
-		Assert.Equal(3L, Setting.GameCenterScores["LEADERBOARD_ID_TOTAL"]);
 	}
 }

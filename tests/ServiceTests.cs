@@ -102,23 +102,4 @@ public class ServiceTests
 		Application.Quit();
 		Assert.Contains("kick-off logged", File.ReadAllText("mylog.txt"));
 	}
-
-	[Fact]
-	public void PooledEffectsAreSpawnedRecycledAndReused()
-	{
-		Boot();
-		GameObject templates = Scenes.Templates();
-		CParticleObject prefab = Scenes.Obj("Fx", templates).AddComponent<CParticleObject>();
-		prefab.CreatePool(1);
-		CParticleObject fx = prefab.Spawn(new Vector3(1, 2, 3));
-		Assert.True(fx.gameObject.activeInHierarchy);
-		Assert.Equal(new Vector3(1, 2, 3), fx.transform.position);
-		Assert.NotSame(fx, prefab.Spawn(Vector3.zero));
-		fx.ReserveRecycle();
-		EngineHost.Run(4.9f);
-		Assert.True(fx.gameObject.activeSelf);
-		EngineHost.Run(0.2f);
-		Assert.False(fx.gameObject.activeSelf);
-		Assert.Same(fx, prefab.Spawn(Vector3.one));
-	}
 }

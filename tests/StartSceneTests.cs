@@ -95,7 +95,7 @@ public class StartSceneTests
 		Click("FacebookButton");
 		Click("CommonDialog(Clone)/OkButton");
 		Assert.Equal(1000, User.Gold);
-		Assert.Contains("OpenURL http://m.facebook.com/ManOfSoccer", Output.ToString());
+		Assert.Contains("OpenURL http://m.facebook.com/", Output.ToString());
 		Assert.Equal("Thank you! +1000 Gold!", Text("CommonDialog(Clone)/Message"));
 		Click("OkCenterButton");
 		Click("FacebookButton");

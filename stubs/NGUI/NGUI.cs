@@ -109,8 +109,7 @@ public class UIPlayTween : MonoBehaviour
 
 public class UICenterOnChild : MonoBehaviour
 {
-	public Transform centeredObject { get; private set; }
-	public void CenterOn(Transform target) { centeredObject = target; }
+	public void CenterOn(Transform target) { }
 }
 
 /// <summary>Setting value sets the label on the same object.</summary>

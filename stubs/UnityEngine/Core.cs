@@ -183,7 +183,6 @@ namespace UnityEngine
 		{
 			return StartCoroutine((IEnumerator)EngineHost.Call(this, methodName));
 		}
-		public void StopAllCoroutines() { EngineHost.StopCoroutines(this); }
 		public void Invoke(string methodName, float time) { EngineHost.AddInvoke(this, methodName, time, -1f); }
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineHost.AddInvoke(this, methodName, time, repeatRate); }
 		public void CancelInvoke(string methodName) { EngineHost.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName); }

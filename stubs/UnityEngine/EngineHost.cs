@@ -46,7 +46,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in objects) { go.destroyed = true; foreach (Component c in go.components) c.destroyed = true; }
 			objects.Clear(); invokes.Clear(); coroutines.Clear(); awake.Clear(); started.Clear(); destroyQueue.Clear();
-			pressNext.Clear(); releaseNext.Clear(); Input.down.Clear(); Input.up.Clear(); Input.held.Clear(); Input.axes.Clear();
+			pressNext.Clear(); releaseNext.Clear(); Input.down.Clear(); Input.up.Clear(); Input.axes.Clear();
 			pendingLevel = null; fixedAccum = 0; frame = 0; Quitted = false; Errors.Clear();
 			Time.time = Time.deltaTime = Time.realtimeSinceStartup = 0; Time.timeScale = 1;
 			Application.loadedLevelName = ""; Application.logCallback = null;
@@ -89,9 +89,9 @@ namespace UnityEngine
 		{
 			frame++;
 			Input.down.Clear(); Input.up.Clear();
-			foreach (KeyCode k in releaseNext) { Input.up.Add(k); Input.held.Remove(k); }
+			foreach (KeyCode k in releaseNext) Input.up.Add(k);
 			releaseNext.Clear();
-			foreach (KeyCode k in pressNext) { Input.down.Add(k); Input.held.Add(k); releaseNext.Add(k); }
+			foreach (KeyCode k in pressNext) { Input.down.Add(k); releaseNext.Add(k); }
 			pressNext.Clear();
 
 			Time.realtimeSinceStartup += FrameStep;
@@ -390,11 +390,6 @@ namespace UnityEngine
 			coroutines.Add(co);
 			Step(co);
 			return co;
-		}
-
-		internal static void StopCoroutines(MonoBehaviour owner)
-		{
-			foreach (Coroutine co in coroutines.Where(c => c.owner == (object)owner)) co.done = true;
 		}
 
 		static void Step(Coroutine co)

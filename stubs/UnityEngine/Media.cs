@@ -28,10 +28,9 @@ namespace UnityEngine
 		public float volume = 1f;
 		public bool loop, playOnAwake = true;
 		public bool isPlaying { get; private set; }
-		public AudioClip lastOneShot { get; private set; }
 		public void Play() { isPlaying = clip != null; }
 		public void Stop() { isPlaying = false; }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { lastOneShot = clip; }
+		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 
 	public struct AnimatorStateInfo
