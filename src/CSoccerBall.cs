@@ -48,11 +48,11 @@ public class CSoccerBall : MonoBehaviour {
 		}
 		transform.position = p;
 		rigidbody.velocity = v;
-		Transform goal = CSceneSingleton<CSoccerPitch>.Instance._team[(p.x < 0f) ? 0 : 1].GoalBox;
 		if (Mathf.Abs(p.x) <= CSoccerPitch.FieldWidth * 0.5f) {
 			_inPlay = true;
-		} else if (Mathf.Abs(p.z - goal.position.z) > goal.lossyScale.z * 0.5f || p.y > goal.position.y + goal.lossyScale.y * 0.5f) {
-			_inPlay = false;
+		} else {
+			Transform goal = CSceneSingleton<CSoccerPitch>.Instance._team[(p.x < 0f) ? 0 : 1].GoalBox;
+			_inPlay &= Mathf.Abs(p.z - goal.position.z) <= goal.lossyScale.z * 0.5f && p.y <= goal.position.y + goal.lossyScale.y * 0.5f;
 		}
 	}
 
