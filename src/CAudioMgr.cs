@@ -160,14 +160,14 @@ public class CAudioMgr : CSingleton<CAudioMgr>
             }
         }
 
-        if (muteMusic == true)
-            StartCoroutine(FadeMusic(_music.audio, 0.2f, Fade.Out));
-
         // The first free slot is used. If all SoundSize slots are busy, the sound is dropped
-        // without notice.
+        // without notice, and the music is left as it is.
         foreach (var a in _sound)
         {
             if (a.isPlaying == true) continue;
+
+            if (muteMusic == true)
+                StartCoroutine(FadeMusic(_music.audio, 0.2f, Fade.Out));
 
             a.tag = tag;
             a.src.clip = clip;

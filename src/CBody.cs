@@ -38,7 +38,7 @@ public class CBody : MonoBehaviour
 		case PlayerPart.LEFT_HAND_PART	:
             return "Player/GLOVE_LEFT";
 		case PlayerPart.RIGHT_HAND_PART	:
-            return "Player/GLOVE_LEFT";
+            return "Player/GLOVE_RIGHT";
 		case PlayerPart.LEFT_SHOE_PART	:
             return "Player/SHOE_LEFT";
 		case PlayerPart.RIGHT_SHOE_PART	:

@@ -758,7 +758,7 @@ public class CBackHome : CKeeperState
 	
 	public override void Exit(CGoalKeeper keeper)
 	{
-		keeper._anim.SetBool("SideStep", true);
+		keeper._anim.SetBool("SideStep", false);
 		keeper.StopAll();
 		keeper.Stop();
 	}

@@ -34,8 +34,6 @@ public class CJumpCamera : MonoBehaviour
         float time = Time.realtimeSinceStartup;
             float rad = 0f;
             
-            _t.LookAt(_target);
-
         // With rad at 0, the camera sits Distance along +x from the target, at world height
         // Height.
         Vector3 position = _target.position;
@@ -44,6 +42,7 @@ public class CJumpCamera : MonoBehaviour
             position.z += Mathf.Sin(rad) * Distance;
             
         _t.position = position;
+            _t.LookAt(_target);
 		}		
     }
 	

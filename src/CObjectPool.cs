@@ -10,11 +10,12 @@ public class CObjectPool : MonoBehaviour
 
 	private int bufferSize = 3;
 
-	public CObjectPool( GameObject prefab, int bufferSize )
+	public CObjectPool Init( GameObject prefab, int bufferSize )
 	{
 		this.bufferSize = bufferSize;
 		this.prefab = prefab;
 		Add();
+		return this;
 	}
 
 	private void Add()
@@ -96,7 +97,7 @@ public static class ObjectPool
 	{
 		if (!pools.ContainsKey(prefab.gameObject))
 		{
-			pools[prefab.gameObject] = new CObjectPool(prefab.gameObject, initialPoolSize);
+			pools[prefab.gameObject] = new GameObject(prefab.name + " Pool").AddComponent<CObjectPool>().Init(prefab.gameObject, initialPoolSize);
 		}
 	}
 

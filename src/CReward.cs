@@ -64,8 +64,10 @@ public partial class CReward : MonoBehaviour
     public void OnClickShowAds()
     {
 			SA_Singleton<AndroidAdMobController>.instance.ShowInterstitialAd();
-            // The gold is added as soon as the button is clicked, not in any ad callback.
+            // The gold is added as soon as the button is clicked, not in any ad callback. The button
+            // goes, so one screen pays once.
             CPlayerSetting.Instance.UserData.Gold += 100;
+            ShowAdsButton.SetActive(false);
     }
 
 	void OnInterstisialsLoaded() 
@@ -123,6 +125,10 @@ public partial class CReward : MonoBehaviour
     }
     void OnDestroy()
     {
+        SA_Singleton<AndroidAdMobController>.instance.removeEventListener("on_interstitial_ad_loaded", OnInterstisialsLoaded);
+        SA_Singleton<AndroidAdMobController>.instance.removeEventListener("on_interstitial_ad_opened", OnInterstisialsOpen);
+        SA_Singleton<AndroidAdMobController>.instance.removeEventListener("on_interstitial_ad_failed_loading", OnInterstisialsFailed);
+        SA_Singleton<AndroidAdMobController>.instance.removeEventListener("on_interstitial_ad_closed", OnInterstisialsClose);
     }
 
     public void OnClickClose()

@@ -498,8 +498,8 @@ public class CSoccerPitch : CSceneSingleton<CSoccerPitch>
 	void SetupRegionScore(){
 		int x;
 		int z;
-		for(z = 0; z <= RegionZ; z++){
-			for(x = 0; x <= RegionX; x++){
+		for(z = 0; z < RegionZ; z++){
+			for(x = 0; x < RegionX; x++){
 				CRegion  region= GetRegion(x,z);
 				region.GroundScore[0] = 0.0f;
 				region.GroundScore[1] = 0.0f;

@@ -40,13 +40,14 @@ public class CStateMachine<T>:MonoBehaviour{
 	}
 
 	/// <summary>
-	/// Each call starts another state loop, so call it once per machine.
+	/// Each call starts another state loop and global loop, so call it once per machine.
 	/// </summary>
 	public void Init(T owner){
 		_owner = owner;
 		_stateStartTime = Time.time;
 
 		StartCoroutine(jobState());
+		StartCoroutine(jobGlobal());
 	}
 
 	private IEnumerator jobGlobal(){
@@ -111,7 +112,9 @@ public class CStateMachine<T>:MonoBehaviour{
 		
 		_stateStartTime = Time.time;
 		
-		CurrentState.Enter (_owner);
+		if(CurrentState != null){
+			CurrentState.Enter (_owner);
+		}
 	}	
 	
 	/// <summary>

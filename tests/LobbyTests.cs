@@ -122,6 +122,7 @@ public class UpgradeSceneTests
 		Assert.Equal(new[] { "LV1_HEAD_ITEM_kor", "LV2_HEAD_ITEM_kor" },
 			Scenes.Find("HeadGrid").transform.Cast<Transform>().Select(t => t.name).OrderBy(n => n));
 		Assert.True(Active("GloveGrid/LV1_GLOVE_ITEM_basic/Check"));
+		Assert.True(Active("Player/RightHand/GLOVE_RIGHT(Clone)"));
 
 		Click("GloveGrid/LV2_GLOVE_ITEM_pro");
 		Assert.True(Active("CostumeDetail/BuyButton"));

@@ -78,6 +78,46 @@ public class MatchRuleTests
 		Assert.Equal(new[] { 1, 2 }, got);
 	}
 
+	class CountingState : CState<object>
+	{
+		public int Executed, Exited;
+		public override void Execute(object owner) { Executed++; }
+		public override void Exit(object owner) { Exited++; }
+	}
+
+	[Fact]
+	public void TheStateMachineRunsItsGlobalStateAndRevertsToNoState()
+	{
+		Boot();
+		var machine = new GameObject("Machine").AddComponent<CStateMachine<object>>();
+		var state = new CountingState();
+		var global = new CountingState();
+		machine.Init(null);
+		machine.GlobalState = global;
+		machine.ChangeState(state);
+		EngineHost.Run(0.1f);
+		Assert.True(global.Executed > 0);
+		machine.RevertToPreviousState();
+		Assert.Null(machine.CurrentState);
+		Assert.Equal(1, state.Exited);
+		machine.RevertToPreviousState();
+		Assert.Same(state, machine.CurrentState);
+	}
+
+	[Fact]
+	public void APoolTakesItsCopiesBackAfterTheirLife()
+	{
+		Boot();
+		CObjectPool pool = new GameObject("Pool").AddComponent<CObjectPool>().Init(new GameObject("Fx"), 1);
+		GameObject copy = pool.Pop(Vector3.one, Quaternion.identity);
+		pool.Push(copy, 0.5f);
+		EngineHost.Run(0.4f);
+		Assert.True(copy.activeSelf);
+		EngineHost.Run(0.2f);
+		Assert.False(copy.activeSelf);
+		Assert.Same(copy, pool.Pop(Vector3.zero, Quaternion.identity));
+	}
+
 	[Fact]
 	public void StatsMapLinearlyFromMinAtZeroToMaxAtTen()
 	{

@@ -179,6 +179,19 @@ public class MatchTests
 		Click("RewardPanel/CloseButton");
 		Assert.Equal("ArcadeScene", Application.loadedLevelName);
 		NoErrors();
+
+		// The next reward screen alone hears the ads, and its ad button pays once.
+		Click("NextButton");
+		Match.RunUntil(() => Match.Pitch.GameOn, 4);
+		Setting.Statics[0, CStatics.SCORE] = 1;
+		Match.Pitch.TimeLeft = 0.1f;
+		EngineHost.Run(4f);
+		for (int i = 0; i < 20; i++) SA_Singleton<AndroidAdMobController>.instance.dispatch("on_interstitial_ad_loaded");
+		int gold = User.Gold;
+		Click("RewardPanel/ShowAdsButton");
+		Assert.Equal(gold + 100, User.Gold);
+		Assert.False(Active("RewardPanel/ShowAdsButton"));
+		NoErrors();
 	}
 
 	[Fact]

@@ -21,6 +21,7 @@ namespace UnionAssets.FLE
 
 		public void addEventListener(string eventName, EventHandlerFunction handler) { Listeners(eventName).Add(handler); }
 		public void addEventListener(string eventName, DataEventHandlerFunction handler) { Listeners(eventName).Add(handler); }
+		public void removeEventListener(string eventName, EventHandlerFunction handler) { Listeners(eventName).Remove(handler); }
 		public void removeEventListener(string eventName, DataEventHandlerFunction handler) { Listeners(eventName).Remove(handler); }
 
 		public void dispatch(string eventName, object data = null)

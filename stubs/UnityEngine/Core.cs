@@ -76,6 +76,7 @@ namespace UnityEngine
 
 		public void SetActive(bool value)
 		{
+			if (destroyed) throw new MissingReferenceException("The GameObject " + name + " has been destroyed but you are still trying to access it.");
 			if (self == value) return;
 			bool was = activeInHierarchy;
 			self = value;
@@ -187,6 +188,8 @@ namespace UnityEngine
 		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineHost.AddInvoke(this, methodName, time, repeatRate); }
 		public void CancelInvoke(string methodName) { EngineHost.invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName); }
 	}
+
+	public class MissingReferenceException : Exception { public MissingReferenceException(string message) : base(message) { } }
 
 	public class YieldInstruction { }
 	public sealed class WaitForSeconds : YieldInstruction
