@@ -500,9 +500,9 @@ public class CGoalKeeper : CPlayerBase
 	{
 		// 先行入力をベースに作られている
 		float[]	jumpTimelength = new float[]{
-			(float)41.00f/15f,
-			(float)44.00f/15f,
-			(float)37.00f/15f,
+			41.00f/15f,
+			44.00f/15f,
+			37.00f/15f,
 		};
 		
 		//	滞在時間

@@ -216,7 +216,7 @@ public class CStart : MonoBehaviour {
 			// The flag, the gem deduction and the hidden lock icon are all changed before Save, so
 			// they are persisted together in one write.
 			CMonoSingleton<CPlayerSetting>.Instance.UserData.Gem -= unlockGem;
-			SelectButton[(int)currentMode].SetChildActive("Lock",false);
+			SelectButton[currentMode].SetChildActive("Lock",false);
 			CMonoSingleton<CPlayerSetting>.Instance.Save();
 		} else {
 			CSingleton<CDialogMgr>.Instance.ShowCommon(Localization.Get("Information"),Localization.Get("StoreNotEnoughGem"),onGoStore);

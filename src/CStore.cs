@@ -196,7 +196,7 @@ public class CStore : CCommonScene
 		}
 		CharacterGrid.GetComponent<UIGrid>().Reposition();
 		
-		firstScrollValue = (float)(selectedChildIndex - 1) / (float)characterChildIndex;
+		firstScrollValue = (float)(selectedChildIndex - 1) / characterChildIndex;
 		Invoke( "SetScrollValue", 0.2f );
 	}
 		

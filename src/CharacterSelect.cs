@@ -50,7 +50,7 @@ public class CharacterSelect : CCommonScene {
 				h = 120;
 				w = h * x / y;
 			}
-			face.SetDimensions( (int)w, (int)h );
+			face.SetDimensions( w, h );
 
 			go.transform.parent = PlayerSlotGrid.transform;
 			go.transform.localScale = Vector3.one;
@@ -118,7 +118,7 @@ public class CharacterSelect : CCommonScene {
 		if( UIToggle.GetActiveToggle(1).name.CompareTo( "PlayerSlot" ) == 0 ) {
 			return;
 		}
-		selectChracter( ((UIToggle)UIToggle.GetActiveToggle(1)).name );
+		selectChracter( UIToggle.GetActiveToggle(1).name );
 	}
 
 	protected override void selectChracter(string code){
@@ -144,7 +144,7 @@ public class CharacterSelect : CCommonScene {
 			for (int l = 0; l < 8; l++)
 			{
 				go = PlayerStat.FindChild("StatCell_" + (l + 1).ToString());
-	            if ((bool)go)
+	            if (go)
 	            {
 	                UIProgressBar currentStatProgress = go.GetComponentInChildren<UIProgressBar>();
 	                if (currentStatProgress != null)

@@ -156,7 +156,7 @@ public class CharacterUpgrade : CCommonScene
 			UISlider progress	= cellStat.FindChild("Progress").GetComponent<UISlider>();
 			if (progress != null)
 			{
-				progress.value		= (float)stat.values[ii] / (float)character.maxStat[ii];
+				progress.value		= (float)stat.values[ii] / character.maxStat[ii];
 
 				// Progress 의 길이를 최대스탯에 맞게 변경
 				int startOffset		= -120 - 10 * (11 - character.maxStat[ii]);
