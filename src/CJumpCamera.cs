@@ -31,7 +31,6 @@ public class CJumpCamera : MonoBehaviour
 		}
 		else
 		{
-        float time = Time.realtimeSinceStartup;
             float rad = 0f;
             
         // With rad at 0, the camera sits Distance along +x from the target, at world height

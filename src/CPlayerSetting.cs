@@ -858,12 +858,12 @@ public class CPlayerSetting : CMonoSingleton<CPlayerSetting>
         AchieveCheck.Add("ACHIEVEMENT_ID_1", delegate() { return UserData.GetMaxUpgradeCount() >= 1 ? true : false; });
         AchieveCheck.Add("ACHIEVEMENT_ID_2", delegate() { return UserData.GetMaxUpgradeCount() >= 5 ? true : false; });
         AchieveCheck.Add("ACHIEVEMENT_ID_3", delegate() { return UserData.GetMaxUpgradeCount() >= 10 ? true : false; });
-        AchieveCheck.Add("ACHIEVEMENT_ID_4", delegate() { int n = 0; n = UserData.GetTournamentWinCharacter(); return n >= 1 ? true : false; });
-        AchieveCheck.Add("ACHIEVEMENT_ID_5", delegate() { int n = 0; n = UserData.GetTournamentWinCharacter(); return n >= 5 ? true : false; });
-        AchieveCheck.Add("ACHIEVEMENT_ID_6", delegate() { int n = 0; n = UserData.GetTournamentWinCharacter(); return n >= 10 ? true : false; });
-        AchieveCheck.Add("ACHIEVEMENT_ID_7", delegate() { int n = 0; n = UserData.GetSurvivalWinCharacter(); return n >= 1 ? true : false; });
-        AchieveCheck.Add("ACHIEVEMENT_ID_8", delegate() { int n = 0; n = UserData.GetSurvivalWinCharacter(); return n >= 5 ? true : false; });
-        AchieveCheck.Add("ACHIEVEMENT_ID_9", delegate() { int n = 0; n = UserData.GetSurvivalWinCharacter(); return n >= 10 ? true : false; });
+        AchieveCheck.Add("ACHIEVEMENT_ID_4", delegate() { return UserData.GetTournamentWinCharacter() >= 1 ? true : false; });
+        AchieveCheck.Add("ACHIEVEMENT_ID_5", delegate() { return UserData.GetTournamentWinCharacter() >= 5 ? true : false; });
+        AchieveCheck.Add("ACHIEVEMENT_ID_6", delegate() { return UserData.GetTournamentWinCharacter() >= 10 ? true : false; });
+        AchieveCheck.Add("ACHIEVEMENT_ID_7", delegate() { return UserData.GetSurvivalWinCharacter() >= 1 ? true : false; });
+        AchieveCheck.Add("ACHIEVEMENT_ID_8", delegate() { return UserData.GetSurvivalWinCharacter() >= 5 ? true : false; });
+        AchieveCheck.Add("ACHIEVEMENT_ID_9", delegate() { return UserData.GetSurvivalWinCharacter() >= 10 ? true : false; });
     }
 
     public void CheckAchievement()

@@ -377,8 +377,7 @@ public class CStart : MonoBehaviour {
 		if(googlePlayDialog != null) {
 			bool isLoggedIn = GooglePlayConnection.state == GPConnectionState.STATE_CONNECTED ? true : false;
 
-			Transform child = null;
-			child = googlePlayDialog.transform.FindChild("LoginButton");
+			Transform child = googlePlayDialog.transform.FindChild("LoginButton");
 			if(child != null) {
 				EventDelegate.Add(child.GetComponent<UIButton>().onClick, OnClickGooglePlayLogin);
 			}
