@@ -309,7 +309,7 @@ public class CPlayerSetting : CMonoSingleton<CPlayerSetting>
             c.scale = System.Convert.ToSingle(words[wn++]);
             c.weight = System.Convert.ToSingle(words[wn++]);
             c.weapon = words[wn++];
-            for (int k = 0; k < 8; k++)
+            for (int k = 0; k < CStatDefine.MAX_STAT; k++)
                 c.maxStat[k] = System.Convert.ToInt32(words[wn++]);
             //hair, eyeshadow
             wn++;
@@ -360,7 +360,7 @@ public class CPlayerSetting : CMonoSingleton<CPlayerSetting>
             cs.stageNo = stage;
             stage++;
 
-            for (int k = 0; k < 8; k++)
+            for (int k = 0; k < CStatDefine.MAX_STAT; k++)
                 cs.statInfo.values[k] = System.Convert.ToInt32(words[wn++]);
 
             cs.gold = System.Convert.ToInt32(words[wn++]);
@@ -375,7 +375,7 @@ public class CPlayerSetting : CMonoSingleton<CPlayerSetting>
         {
             int index = s.league - 1;
             // Only leagues 1 to 3 are counted. LeageStageCount decides when a league is finished.
-            if (index < 0 || 3 <= index)
+            if (index < 0 || CGameData.TOTAL_LEAGUE <= index)
             {
                 continue;
             }
@@ -420,7 +420,7 @@ public class CPlayerSetting : CMonoSingleton<CPlayerSetting>
             d.stageNo = stage;
             stage++;
 
-            for (int k = 0; k < 8; k++)
+            for (int k = 0; k < CStatDefine.MAX_STAT; k++)
                 d.statInfo.values[k] = System.Convert.ToInt32(words[wn++]);
 
             d.gold = System.Convert.ToInt32(words[wn++]);
@@ -454,7 +454,7 @@ public class CPlayerSetting : CMonoSingleton<CPlayerSetting>
             q.gold = System.Convert.ToInt32(words[wn++]);
             q.level = System.Convert.ToInt32(words[wn++]);
 
-            for (int k = 0; k < 8; k++)
+            for (int k = 0; k < CStatDefine.MAX_STAT; k++)
                 q.statInfo.values[k] = System.Convert.ToInt32(words[wn++]);
 
             GameData.QuickLevel.Add(q);
@@ -729,11 +729,11 @@ public class CPlayerSetting : CMonoSingleton<CPlayerSetting>
     public int GetUpgradePrice(STAT_TYPE type, int stat)
     {
         // Only the first eight stat types have a price. Others cost 0.
-        if (8 <= (int)type)
+        if (CStatDefine.MAX_STAT <= (int)type)
         {
             return 0;
         }
-        if (10 <= stat)
+        if (CStatDefine.MAX_UPGRADE <= stat)
         {
             return int.MaxValue;
         }
@@ -769,13 +769,13 @@ public class CPlayerSetting : CMonoSingleton<CPlayerSetting>
             // the stage number stays put. Otherwise play moves to stage 1 of the next league.
             if (GameData.LeageStageCount[league - 1] <= curStage.stageNo)
             {
-                if (3 <= league)
+                if (CGameData.TOTAL_LEAGUE <= league)
                 {
                     ArcadeClearType = CArcadeClearType.ALL_LEAGE;
                 }
                 else
                 {
-                    SelectedArcadeLeague = Mathf.Clamp(league + 1, 1, 3);
+                    SelectedArcadeLeague = Mathf.Clamp(league + 1, 1, CGameData.TOTAL_LEAGUE);
                     stageNo = 1;
                     ArcadeClearType = CArcadeClearType.LEAGUE;
                 }
@@ -804,7 +804,7 @@ public class CPlayerSetting : CMonoSingleton<CPlayerSetting>
         Save();
 
         // The leaderboard gains 1 only for wins in league 3.
-        if (scoreB < scoreA && league == 3)
+        if (scoreB < scoreA && league == CGameData.TOTAL_LEAGUE)
         {
             this.reportGameCenterScore(name.ToUpper(), 1);
         }

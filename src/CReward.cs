@@ -184,7 +184,7 @@ public partial class CReward : MonoBehaviour
 
         int gold = 0, coin = 0;
         // Column 0 of each team's statistics is compared as the score to decide a win.
-        int[] so = new int[] { GetData(0, 0), GetData(1, 0) };
+        int[] so = new int[] { GetData(0, CStatics.SCORE), GetData(1, CStatics.SCORE) };
 
         if (CPlayerSetting.Instance.IsTutorial())
         {
@@ -269,7 +269,7 @@ public partial class CReward : MonoBehaviour
                 }
             }
 
-            if (GetData(0, 2) == 0)
+            if (GetData(0, CStatics.ATTACK) == 0)
             {
                 gold = 50 / numer;
                 if (0 < gold)
@@ -278,7 +278,7 @@ public partial class CReward : MonoBehaviour
                 }
             }
 
-            if (GetData(0, 4) == 0)
+            if (GetData(0, CStatics.JUMP) == 0)
             {
                 gold = 20 / numer;
                 if (0 < gold)
@@ -287,10 +287,10 @@ public partial class CReward : MonoBehaviour
                 }
             }
 
-            if (0 < GetData(0, 2))
+            if (0 < GetData(0, CStatics.ATTACK))
             {
                 // Half the attack count over the divisor, e.g. 12 at divisor 2 gives 3.
-                gold = GetData(0, 2) / 2 / numer;
+                gold = GetData(0, CStatics.ATTACK) / 2 / numer;
                 if (0 < gold)
                 {
                     addItem(Localization.Get("RewardAttackBonus"), gold, coin);

@@ -318,7 +318,7 @@ public class CSoccerPitch : CSceneSingleton<CSoccerPitch>
 			}
 			
 			// Each team row holds six counters, and slot 0 is that team's Score.
-			for(int j = 0; j< 6; j++){
+			for(int j = 0; j< CStatics.MAX_COUNT; j++){
 				//통계초기화
 				CMonoSingleton<CPlayerSetting>.Instance.Statics[i,j] = 0;
 			}
@@ -362,7 +362,7 @@ public class CSoccerPitch : CSceneSingleton<CSoccerPitch>
 
 				// Survival opponents get 6 in all eight stat values and AI level 5. Tournament
 				// opponents get 10 and level 5.
-				for(int i = 0; i <8; i++){
+				for(int i = 0; i <CStatDefine.MAX_STAT; i++){
 					stat.values[i] = 6;
 				}
 				foreach(CPlayerBase player in _team[1].Players){	
@@ -387,7 +387,7 @@ public class CSoccerPitch : CSceneSingleton<CSoccerPitch>
 				_team[1].Players[1].IsHuman = false;
 				
 				CStatInfo sinfo = new CStatInfo();
-				for(int i = 0; i <8; i++){
+				for(int i = 0; i <CStatDefine.MAX_STAT; i++){
 					sinfo.values[i] = 10;
 				}
 				foreach(CPlayerBase player in _team[1].Players){	

@@ -30,7 +30,7 @@ public class CSoccerTeam : MonoBehaviour {
 	/// Stored in the shared PlayerSetting statistics at slot 0 of this team's row, so
 	/// CSoccerPitch.Start zeroes it and GetSurvivalResult reads it.
 	/// </summary>
-	public int Score { get { return CMonoSingleton<CPlayerSetting>.Instance.Statics[Index,0]; } set { CMonoSingleton<CPlayerSetting>.Instance.Statics[Index,0] = value; } }
+	public int Score { get { return CMonoSingleton<CPlayerSetting>.Instance.Statics[Index,CStatics.SCORE]; } set { CMonoSingleton<CPlayerSetting>.Instance.Statics[Index,CStatics.SCORE] = value; } }
 	private CSoccerTeamMachine	_stateMachine;							//상태값
 	private Vector3[]			_shootTarget;
 
@@ -210,7 +210,7 @@ public class CSoccerTeam : MonoBehaviour {
 					player.SetDefautPosition();
 				}
 			}else{
-				CSceneSingleton<CDispatcher>.Instance.Dispatch(this.gameObject, player.gameObject, 3, 0.0f, player.MessageHandler);
+				CSceneSingleton<CDispatcher>.Instance.Dispatch(this.gameObject, player.gameObject, CPlayerMsg.GoHome, 0.0f, player.MessageHandler);
 			}
 		}
 	}

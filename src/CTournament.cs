@@ -44,7 +44,7 @@ public class CTournament : CCommonScene
 		NationLabel.text = Localization.Get( start.ToUpper() );
 		// The labels show the gold for 1, 2 and 3 wins, so TournamentReward needs at least four
 		// entries.
-		for( int i = 0; i < 3; ++i ) {
+		for( int i = 0; i < CPlayerSetting.MAX_TOURNAMENT_ROUND; ++i ) {
 			PrizeLabel[i].text = CMonoSingleton<CPlayerSetting>.Instance.TournamentReward[i+1].ToString();
 		}
 
@@ -73,12 +73,12 @@ public class CTournament : CCommonScene
 					gold = CMonoSingleton<CPlayerSetting>.Instance.TournamentReward[Teams[0].Win];
 				}
 				// The children are named Trophy1 to Trophy3. Zero wins shows none.
-				if( 1 <= Teams[0].Win && Teams[0].Win <= 3 ) {
+				if( 1 <= Teams[0].Win && Teams[0].Win <= CPlayerSetting.MAX_TOURNAMENT_ROUND ) {
 					dialog.gameObject.SetChildActive( "Trophy" + Teams[0].Win.ToString(), true );
 				}
 				dialog.gameObject.SetChildActive( "Medal", false );
 				dialog.gameObject.SetChildLabel( "Gold", gold.ToString() );
-				if( Teams[0].Win == 3 ) {
+				if( Teams[0].Win == CPlayerSetting.MAX_TOURNAMENT_ROUND ) {
 					dialog.gameObject.SetChildLabel( "Label", Localization.Get( "WinPrize" ) );
 				} else {
 					dialog.gameObject.SetChildLabel( "Label", Localization.Get( "EntryPrize" ) );
@@ -142,7 +142,7 @@ public class CTournament : CCommonScene
 
 	private bool checkEnd() 
 	{
-		TournamentTeam win = Teams.Find ( obj => obj.Win == 3 );
+		TournamentTeam win = Teams.Find ( obj => obj.Win == CPlayerSetting.MAX_TOURNAMENT_ROUND );
 		return null != win;
 	}
 

@@ -141,7 +141,7 @@ public class CharacterSelect : CCommonScene {
 		CStatInfo si;
 		if( CPlayerSetting.GetStat( selectedName, out si ) ) {
 			Transform go;
-			for (int l = 0; l < 8; l++)
+			for (int l = 0; l < CStatDefine.MAX_STAT; l++)
 			{
 				go = PlayerStat.FindChild("StatCell_" + (l + 1).ToString());
 	            if (go)

@@ -145,7 +145,7 @@ public class CharacterUpgrade : CCommonScene
 		if (CPlayerSetting.GetStat(CMonoSingleton<CPlayerSetting>.Instance.SelectedCharacter[0], out stat) == false)
 			return ;
 
-		for (int ii = 0; ii < 8; ++ii)
+		for (int ii = 0; ii < CStatDefine.MAX_STAT; ++ii)
 		{
 			int price = CMonoSingleton<CPlayerSetting>.Instance.GetUpgradePrice((STAT_TYPE)ii, userCharacter.upgrade.values[ii]);
 
