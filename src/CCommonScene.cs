@@ -66,12 +66,12 @@ public class CCommonScene : MonoBehaviour
             GemLabel = a.GetComponent<UILabel>();
         }
 
-        int o_g = CMonoSingleton<CPlayerSetting>.Instance.UserData.Gold;
-        int o_e = CMonoSingleton<CPlayerSetting>.Instance.UserData.Gem;
+        int gold = CMonoSingleton<CPlayerSetting>.Instance.UserData.Gold;
+        int gem = CMonoSingleton<CPlayerSetting>.Instance.UserData.Gem;
 
         // Passing the current balances as the old ones means no punch animation plays when the
         // scene starts.
-        RefreshMoney(o_g, o_e);
+        RefreshMoney(gold, gem);
 
         // Theme clips load once per instance. A character with no "Theme/theme_<code>" resource
         // gets no theme.

@@ -538,7 +538,8 @@ public class CPlayerSetting : CMonoSingleton<CPlayerSetting>
         }
 
         // Copies into a fresh array so callers can change stat without touching the saved
-        // upgrades. An unowned character yields all-zero stats, and the result is true either way.
+        // upgrades. An unowned character yields a fresh record, every stat at 1, and the result
+        // is true either way.
         System.Array.Copy(u.upgrade.values, stat.values, stat.values.Length);
         return true;
     }

@@ -202,7 +202,7 @@ public partial class CReward : MonoBehaviour
         {
             // Divisor falls as AI level rises: level 5 gives 1, level 1 gives 5, and anything
             // outside is clamped to 1..5.
-            int numer = Mathf.Clamp(6 - CPlayerSetting.Instance.AILevel, 1, 5);
+            int divisor = Mathf.Clamp(6 - CPlayerSetting.Instance.AILevel, 1, 5);
             var user = CPlayerSetting.FindUserCharacter(CPlayerSetting.Instance.SelectedCharacter[0]);
             if (user != null)
             {
@@ -243,7 +243,7 @@ public partial class CReward : MonoBehaviour
 
             // Two gold per goal of margin over the divisor, e.g. 4-1 at AI level 3 gives 3*2/3 =
             // 2. A survival loss makes this negative, and the check below drops it.
-            gold = (so[0] - so[1]) * 2 / numer;
+            gold = (so[0] - so[1]) * 2 / divisor;
             // Integer division can truncate a bonus to zero, so each bonus is added only when
             // positive.
             if (0 < gold)
@@ -253,7 +253,7 @@ public partial class CReward : MonoBehaviour
 
             if (CPlayerSetting.Instance.IsSuddenDeath)
             {
-                gold = 20 / numer;
+                gold = 20 / divisor;
                 if (0 < gold)
                 {
                     addItem(Localization.Get("RewardSuddenDeathBonus"), gold, coin);
@@ -262,7 +262,7 @@ public partial class CReward : MonoBehaviour
 
             if (so[1] == 0)
             {
-                gold = 10 / numer;
+                gold = 10 / divisor;
                 if (0 < gold)
                 {
                     addItem(Localization.Get("RewardNoScoreBonus"), gold, coin);
@@ -271,7 +271,7 @@ public partial class CReward : MonoBehaviour
 
             if (GetData(0, CStatics.ATTACK) == 0)
             {
-                gold = 50 / numer;
+                gold = 50 / divisor;
                 if (0 < gold)
                 {
                     addItem(Localization.Get("RewardNoAttackBonus"), gold, coin);
@@ -280,7 +280,7 @@ public partial class CReward : MonoBehaviour
 
             if (GetData(0, CStatics.JUMP) == 0)
             {
-                gold = 20 / numer;
+                gold = 20 / divisor;
                 if (0 < gold)
                 {
                     addItem(Localization.Get("RewardNoJumpBonus"), gold, coin);
@@ -290,7 +290,7 @@ public partial class CReward : MonoBehaviour
             if (0 < GetData(0, CStatics.ATTACK))
             {
                 // Half the attack count over the divisor, e.g. 12 at divisor 2 gives 3.
-                gold = GetData(0, CStatics.ATTACK) / 2 / numer;
+                gold = GetData(0, CStatics.ATTACK) / 2 / divisor;
                 if (0 < gold)
                 {
                     addItem(Localization.Get("RewardAttackBonus"), gold, coin);

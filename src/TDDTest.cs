@@ -24,7 +24,7 @@ public class TestCategory {
 		TestNo = Mathf.Clamp(TestNo - 1, 0, Infos.Count - 1);
 	}
 	
-	public void GoText() {
+	public void GoNext() {
 		TestNo = Mathf.Clamp(TestNo + 1, 0, Infos.Count - 1);
 	}
 	
